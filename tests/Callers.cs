@@ -6,9 +6,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using GALRANIA.Common;
 using Kofax.Eclipse.Base;
-using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace GALRANIA.Common.Tests
 {

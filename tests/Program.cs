@@ -1,5 +1,9 @@
 using System.Threading;
+using Xunit;
 using Xunit.Runner.InProc.SystemConsole;
+
+// The tests share the clipboard, the registry and the folders beside the program: one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace GALRANIA.Common.Tests
 {
