@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using GALRANIA.Common;
 using Kofax.Eclipse.Base;
 
 namespace GALRANIA.Common.Tests

@@ -12,14 +12,12 @@ namespace DevExpress.XtraBars
 
     public class ItemClickEventArgs : EventArgs
     {
-        public ItemClickEventArgs(BarItem item, BarItemLink link)
+        public ItemClickEventArgs(BarItem item)
         {
             Item = item;
-            Link = link;
         }
 
         public BarItem Item { get; }
-        public BarItemLink Link { get; }
     }
 
     public delegate void HighlightedLinkChangedEventHandler(object sender, HighlightedLinkChangedEventArgs e);
@@ -55,11 +53,9 @@ namespace DevExpress.XtraBars
     {
         protected BarItem(BarManager manager, string caption)
         {
-            Manager = manager;
             Caption = caption;
         }
 
-        public BarManager Manager { get; }
         public int Id { get; set; }
         public object Tag { get; set; }
         public string Caption { get; set; }
@@ -68,12 +64,7 @@ namespace DevExpress.XtraBars
 
         public void PerformClick()
         {
-            OnClick(null);
-        }
-
-        internal void OnClick(BarItemLink link)
-        {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, link));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(this));
         }
     }
 
@@ -152,7 +143,7 @@ namespace DevExpress.XtraBars
 
                 BarSubItem subItem = link.Item as BarSubItem;
                 if (subItem != null) Fill(menuItem.DropDownItems, subItem.ItemLinks);
-                else menuItem.Click += (sender, e) => link.Item.OnClick(link);
+                else menuItem.Click += (sender, e) => link.Item.PerformClick();
 
                 items.Add(menuItem);
             }
