@@ -83,7 +83,7 @@ namespace GALRANIA.Common
 						{
 							menu.ItemLinks.Add(button, firstOpen);
 						}
-						else if (string.IsNullOrEmpty(option.SubMenu))
+						else
 						{
 							if (subMenu[0] == null || subMenu[0].Caption != option.Menu)
 							{
@@ -91,16 +91,19 @@ namespace GALRANIA.Common
 								subMenu[1] = null;
 								menu.ItemLinks.Add(subMenu[0], firstOpen);
 							}
-							subMenu[0].ItemLinks.Add(button);
-						}
-						else
-						{
-							if (subMenu[1] == null || subMenu[1].Caption != option.SubMenu)
+							if (string.IsNullOrEmpty(option.SubMenu))
 							{
-								subMenu[1] = new BarSubItem(menu.Manager, option.SubMenu);
-								subMenu[0].ItemLinks.Add(subMenu[1]);
+								subMenu[0].ItemLinks.Add(button);
 							}
-							subMenu[1].ItemLinks.Add(button);
+							else
+							{
+								if (subMenu[1] == null || subMenu[1].Caption != option.SubMenu)
+								{
+									subMenu[1] = new BarSubItem(menu.Manager, option.SubMenu);
+									subMenu[0].ItemLinks.Add(subMenu[1]);
+								}
+								subMenu[1].ItemLinks.Add(button);
+							}
 						}
 					}
 

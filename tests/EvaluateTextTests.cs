@@ -72,6 +72,14 @@ namespace GALRANIA.Common.Tests
             new TestText(EvaluateText.Syntax.Text).UpdateMenu(textMenu, (sender, e) => { });
             Assert.Equal(new[] { "Batch name", "More" }, textMenu.ItemLinks.Select(l => l.Item.Caption));
 
+            // A sub-menu option opens its own menu when it comes first or under another menu.
+            PopupMenu partsMenu = new PopupMenu(manager);
+            new TestText(EvaluateText.Syntax.Text,
+                new EvaluateOption(0, "Year", "<Year>", "{Year}", "", "More", "Date parts"),
+                new EvaluateOption(0, "Date", "<Date>", "{Date}", "", "Dates", "Date parts")).UpdateMenu(partsMenu, (sender, e) => { });
+            Assert.Equal(new[] { "More", "Dates" }, partsMenu.ItemLinks.Select(l => l.Item.Caption));
+            Assert.Equal("Date", ((BarSubItem) ((BarSubItem) partsMenu.ItemLinks[1].Item).ItemLinks[0].Item).ItemLinks[0].Item.Caption);
+
             TestText unknown = new TestText(EvaluateText.Syntax.Text,
                 new EvaluateOption(0, "Unknown", "<Unknown>", "{Unknown}", ""));
             Exception error = Assert.Throws<Exception>(() => unknown.UpdateMenu(new PopupMenu(manager), (sender, e) => { }));
