@@ -39,11 +39,11 @@ namespace GALRANIA.Common
 			int id = 0;
 			int indexValue1Id = -1;
 
-			bool firstOpen = false;
+			bool beginGroup = false;
 
 			foreach (EvaluateOption option in Options())
 			{
-				if (option.Id < 0 && string.IsNullOrEmpty(option.Tag)) firstOpen = true;
+				if (option.Id < 0 && string.IsNullOrEmpty(option.Tag)) beginGroup = true;
 
 				if (option.Id >= 0 && ("\\" != option.Value || Syntax.Text != SyntaxCheck()))
 				{
@@ -81,7 +81,7 @@ namespace GALRANIA.Common
 
 						if (string.IsNullOrEmpty(option.Menu))
 						{
-							menu.ItemLinks.Add(button, firstOpen);
+							menu.ItemLinks.Add(button, beginGroup);
 						}
 						else
 						{
@@ -89,7 +89,7 @@ namespace GALRANIA.Common
 							{
 								subMenu[0] = new BarSubItem(menu.Manager, option.Menu);
 								subMenu[1] = null;
-								menu.ItemLinks.Add(subMenu[0], firstOpen);
+								menu.ItemLinks.Add(subMenu[0], beginGroup);
 							}
 							if (string.IsNullOrEmpty(option.SubMenu))
 							{
@@ -107,7 +107,7 @@ namespace GALRANIA.Common
 						}
 					}
 
-					firstOpen = false;
+					beginGroup = false;
 				}
 			}
 		}
