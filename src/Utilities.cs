@@ -716,10 +716,10 @@ namespace GALRANIA.Common {
                     foreach (Type  type in library.GetTypes()) {
                         if (type.IsClass && type.IsVisible &&
                             null != type.GetInterface("IReleaseScript2")) {
-                            IReleaseScript2 c = (IReleaseScript2) library.CreateInstance(type.FullName);
-                            if (null != c &&
-                                c.Id.Equals(guid)) {
-                                return c;
+                            IReleaseScript2 connector = (IReleaseScript2) library.CreateInstance(type.FullName);
+                            if (null != connector &&
+                                connector.Id.Equals(guid)) {
+                                return connector;
                             }
                         }
                     }
@@ -755,11 +755,11 @@ namespace GALRANIA.Common {
             }
 
             {
-                List<ConnectorInfo> c = new List<ConnectorInfo>();
+                List<ConnectorInfo> connectors = new List<ConnectorInfo>();
                 foreach (KeyValuePair<string, Guid> item in result) {
-                    c.Add(new ConnectorInfo(item.Key, item.Value));
+                    connectors.Add(new ConnectorInfo(item.Key, item.Value));
                 }
-                return c;
+                return connectors;
             }
         }
 
@@ -1073,19 +1073,19 @@ namespace GALRANIA.Common {
         internal static int  BatchSheeNumber(IBatch  batch)
         {
 
-            int  sheeNumber = 0;
+            int  sheetNumber = 0;
             for (int  i = 0; i < batch.DocumentCount; ++i) {
                 IDocument document = batch.GetDocument(i + 1);
                 for (int  p = 1; p <= document.PageCount; ++p) {
 
                     int  sheet = document.GetPage(p).SheetNumber;
-                    if (sheeNumber < sheet) {
-                        sheeNumber = sheet;
+                    if (sheetNumber < sheet) {
+                        sheetNumber = sheet;
                     }
                 }
             }
 
-            return sheeNumber;
+            return sheetNumber;
         }
 
         /// <summary>
