@@ -260,10 +260,7 @@ namespace GALRANIA.Common {
                 using (Serializer serializer = new Serializer(stream)) {
                     serializer.Write("=========================");
                     serializer.Write(ClipboardTitle);
-                    {
-                        String  label = settings.Label;
-                        serializer.Write(label);
-                    }
+                    serializer.Write(settings.Label);
                     serializer.Write(settings.TypeId);
 
                     if (!headerOnly) {
@@ -1184,7 +1181,7 @@ namespace GALRANIA.Common {
         internal static float  LocalToCm(Decimal  value)
         {
             float  factor = RegionInfo.CurrentRegion.IsMetric ? 1.0f : 2.54f;
-            return (float) ((float) value * factor);
+            return (float) value * factor;
         }
 
         internal static int  CmToPixelsH(Graphics  graphics,
